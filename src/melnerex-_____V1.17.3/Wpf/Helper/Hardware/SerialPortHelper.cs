@@ -1,0 +1,104 @@
+using System.IO.Ports;
+using System.Management;
+using System.Text.RegularExpressions;
+
+namespace BelmeNia.Wpf.Helper
+{
+    public class SerialPortHelper
+    {
+        public event EventHandler<EventArrivedEventArgs>? InsertEvent; // 泛型委派
+        public event EventHandler<EventArrivedEventArgs>? RemoveEvent; // 泛型委派
+
+        ManagementEventWatcher USBInsert = new ManagementEventWatcher();
+        ManagementEventWatcher USBRemove = new ManagementEventWatcher();
+
+
+        private string[] Ports = null!;
+        /// <summary>
+        /// 實現WMI監控USB端口改變功能
+        /// </summary>
+        public void CreateUSBWatcher()
+        {
+            try
+            {
+                Ports = SerialPort.GetPortNames();   // 獲取當前串口
+                ManagementScope objMScope = new ManagementScope(@"root\CIMV2");
+                objMScope.Options.EnablePrivileges = true;
+
+                try
+                {
+                    WqlEventQuery InsertQuery = new WqlEventQuery("__InstanceCreationEvent", new TimeSpan(0, 0, 2), @"TargetInstance ISA 'Win32_PnPEntity'");    // 間隔時間類型為Uint32的時間值
+                    USBInsert = new ManagementEventWatcher(objMScope, InsertQuery);
+                    USBInsert.EventArrived += new EventArrivedEventHandler(USBInsert_EventArrived);
+                    USBInsert.Start();
+                }
+                catch (Exception ex)
+                {
+                    if (USBInsert != null)
+                        USBInsert.Stop();
+                    throw ex;
+                }
+
+                try
+                {
+                    WqlEventQuery RemoveQuery = new WqlEventQuery("__InstanceDeletionEvent", new TimeSpan(0, 0, 2), @"TargetInstance ISA 'Win32_PnPEntity'");
+                    USBRemove = new ManagementEventWatcher(objMScope, RemoveQuery);
+                    USBRemove.EventArrived += new EventArrivedEventHandler(USBRemove_EventArrived);
+                    USBRemove.Start();
+                }
+                catch (Exception)
+                {
+                    USBRemove?.Stop();
+                    throw;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public static string GetPortNo(EventArrivedEventArgs e)
+        {
+            Match match = Regex.Match(((ManagementBaseObject)e.NewEvent["TargetInstance"])["Name"]?.ToString() ?? "", @"(?<=\().*(?=\))");
+            if (!match.Success)
+                return null!;
+            return match.Value;
+        }
+
+        public List<string> GetAllPortNo()
+        {
+            return Ports?.ToList() ?? new List<string>();
+        }
+
+        private void USBInsert_EventArrived(object sender, EventArrivedEventArgs e)
+        {
+            string[] Ports = SerialPort.GetPortNames();
+            if (Ports.Length == this.Ports?.Length)
+                return;
+
+            this.Ports = Ports;
+            if (InsertEvent != null)
+            {
+                InsertEvent?.Invoke(this, e);
+                return;
+            }
+            return;
+        }
+
+        private void USBRemove_EventArrived(object sender, EventArrivedEventArgs e)
+        {
+
+            string[] Ports = SerialPort.GetPortNames();
+            if (Ports.Length == this.Ports?.Length)
+                return;
+
+            this.Ports = Ports;
+            if (RemoveEvent != null)
+            {
+                RemoveEvent?.Invoke(this, e);
+                return;
+            }
+            return;
+        }
+    }
+}
