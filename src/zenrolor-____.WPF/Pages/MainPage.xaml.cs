@@ -17,6 +17,7 @@ namespace BelmeNia.Wpf.Pages
             InitializeComponent();
 
             Menu.ChangeFileEvent += Tab.LoadFileContent;
+            Tab.LoadFileContent(this, ((MyProxy)Application.Current.Resources["proxy"]).FilePath);
         }
     }
 }

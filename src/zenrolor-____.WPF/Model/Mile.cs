@@ -14,7 +14,7 @@ namespace BelmeNia.Wpf.Model
     public class Miles
     {
         public double Mile { get; set; }
-        public string Date = string.Empty;
+        public string Date { get; set; } = string.Empty;
         public DateTime DateDT = DateTime.MinValue;
     }
 }
