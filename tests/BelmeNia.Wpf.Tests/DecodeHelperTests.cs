@@ -39,6 +39,20 @@ public class DecodeHelperTests
     }
 
     [Fact]
+    public void EventErrorRecordHoldsAFaultThenAnEvent()
+    {
+        Main main = Decode(File(T, Block(EventError(1, 1, T, T.AddMinutes(1), 1, 13, T.AddMinutes(2), T.AddMinutes(3), 1))));
+
+        EventErrors fault = Assert.Single(main.EventError.EventErrorList, x => x.Category == EventErrors.Categorys.故障);
+        Assert.Equal("◎設備內部故障-GPS模組故障", fault.Type);
+        Assert.Equal(T, fault.StartDateDT);
+        Assert.Equal(T.AddMinutes(1), fault.EndDateDT);
+        EventErrors ev = Assert.Single(main.EventError.EventErrorList, x => x.Category == EventErrors.Categorys.事件);
+        Assert.Equal("超速", ev.Type);
+        Assert.Equal("2026/03/05 08:02:00", ev.StartDate);
+    }
+
+    [Fact]
     public void EventErrorsWithoutOccurrenceAreLeftOutAndSameTypesAreCounted()
     {
         Main main = Decode(File(T, Block(

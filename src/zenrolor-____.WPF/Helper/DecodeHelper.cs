@@ -177,7 +177,7 @@ namespace BelmeNia.Wpf.Helper
                                 {
                                     try
                                     {
-                                        EventErrors.Categorys errCategory = errIdx == 0 ? EventErrors.Categorys.事件 : EventErrors.Categorys.故障;
+                                        EventErrors.Categorys errCategory = errIdx == 0 ? EventErrors.Categorys.故障 : EventErrors.Categorys.事件;
                                         byte[] bytes_OccurrenceNum = new byte[1];
                                         bytes_OccurrenceNum[0] = data[++start];
                                         int occurrenceNum = Byte2Int(bytes_OccurrenceNum);
