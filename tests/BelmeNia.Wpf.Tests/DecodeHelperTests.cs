@@ -152,24 +152,31 @@ public class DecodeHelperTests
     }
 
     [Fact]
-    public void PositionRecordsGiveOnePositionAMinute()
+    public void PositionRecordsGiveOnePositionAMinuteAndOverlapsReplaceEarlierOnes()
     {
-        Main main = Decode(File(T, Block(Position(T, "00250330", "01215654", "0012", 60))));
+        Main main = Decode(File(T, Block(
+            Position(T, "00250330", "01215654", "0012", 60),
+            Position(T.AddMinutes(30), "00240000", "01200000", "0345", 80))));
 
-        Assert.Equal(60, main.Position.PositionList.Count);
+        Assert.Equal(90, main.Position.PositionList.Count);
         Positions first = main.Position.PositionList[0];
         Assert.Equal((25.033, 121.5654, 12, 60), (first.Latitude, first.Longitude, first.Altitude, first.Speed));
-        Assert.Equal("2026/03/05 08:59:00", main.Position.PositionList[^1].Time);
+        Positions replaced = main.Position.PositionList.Single(x => x.TimeDT == T.AddMinutes(45));
+        Assert.Equal((24.0, 120.0, 345, 80), (replaced.Latitude, replaced.Longitude, replaced.Altitude, replaced.Speed));
+        Assert.Equal("2026/03/05 09:29:00", main.Position.PositionList[^1].Time);
     }
 
     [Fact]
-    public void MileRecordsGiveOneMileageASecond()
+    public void MileRecordsGiveOneMileageASecondAndOverlapsReplaceEarlierOnes()
     {
-        Mile mile = Decode(File(T, Block(Mile(T, i => (123450 + i).ToString("D8"))))).Mile;
+        Mile mile = Decode(File(T, Block(
+            Mile(T, i => (123450 + i).ToString("D8")),
+            Mile(T.AddSeconds(30), i => (200000 + i).ToString("D8"))))).Mile;
 
-        Assert.Equal((1, T), (mile.Count, mile.StartDateDT));
-        Assert.Equal(60, mile.MileList.Count);
+        Assert.Equal((2, T), (mile.Count, mile.StartDateDT));
+        Assert.Equal(90, mile.MileList.Count);
         Assert.Equal((12345.9, "2026/03/05 08:00:09"), (mile.MileList[9].Mile, mile.MileList[9].Date));
+        Assert.Equal(20002.9, mile.MileList.Single(x => x.DateDT == T.AddSeconds(59)).Mile);
     }
 
     [Fact]

@@ -808,7 +808,7 @@ namespace BelmeNia.Wpf.Helper
                                         Console.WriteLine($"{p + 1}\t經度：{longitude}\t\t緯度：{latitude}\t\t海拔：{altitude}\t\t速度：{speed}");
 
                                         bool iscontinue = false;
-                                        if (speedStartDate > dt)
+                                        if (speedStartDate >= dt)
                                         {
                                             int? index1 = main.Position?.PositionList.ToList().FindIndex(x => x.TimeDT.ToString("yyyy-MM-dd HH:mm") == dt.ToString("yyyy-MM-dd HH:mm"));
 
@@ -882,7 +882,7 @@ namespace BelmeNia.Wpf.Helper
                                         double mileDecimal = Byte2Mile(bytes_Mile);
                                         DateTime 時間DT = dt.AddSeconds(m);
                                         bool iscontinue = false;
-                                        if (speedStartDate > 時間DT)
+                                        if (speedStartDate >= 時間DT)
                                         {
                                             int index1 = myMile.MileList.ToList().FindIndex(x => x.DateDT.Equals(時間DT));
                                             if (index1 > -1)
