@@ -28,7 +28,7 @@ namespace BelmeNia.Wpf.Helper
                         api = "YOUR_API_ID"
                     };
 
-                    var loginResponse = await client.PostAsJsonAsync("http://203.0.113.10:20000/api/auth/login", loginData);
+                    var loginResponse = await client.PostAsJsonAsync(Properties.Settings.Default.ApiUrl + "/api/auth/login", loginData);
 
                     loginResponse.EnsureSuccessStatusCode();
 
@@ -57,7 +57,7 @@ namespace BelmeNia.Wpf.Helper
                 try
                 {
                     client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
-                    client.GetAsync("http://203.0.113.10:20000/api/auth/logout");
+                    client.GetAsync(Properties.Settings.Default.ApiUrl + "/api/auth/logout");
                 }
                 catch (HttpRequestException ex)
                 {
@@ -84,7 +84,7 @@ namespace BelmeNia.Wpf.Helper
                 //查詢版本
                 client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
                 var versionData = new { ProjectName = "SylaTo-Read", VersionNo = vrtsion };
-                var versionResponse = await client.PostAsJsonAsync("http://203.0.113.10:20000/api/setting/version", versionData);
+                var versionResponse = await client.PostAsJsonAsync(Properties.Settings.Default.ApiUrl + "/api/setting/version", versionData);
                 versionResponse.EnsureSuccessStatusCode();
                 var responseBody1 = await versionResponse.Content.ReadAsStringAsync();
                 var jsonObject1 = JObject.Parse(responseBody1);

@@ -18,7 +18,7 @@ namespace BelmeNia.Wpf.Model
 
         public string DownloadPort { get; set; } = string.Empty;
         public string DownloadPath = AppDomain.CurrentDomain.BaseDirectory + @"Asset\Download\";
-        public static string DownloadSetupPath = @"https://downloads.example/download/reader/ReaderSetup.exe";
+        public static string DownloadSetupPath = Properties.Settings.Default.DownloadSetupUrl;
 
     }
 
