@@ -33,6 +33,7 @@ namespace BelmeNia.Wpf
         private int current = -1;
         private string path = new Model.MyProxy().DownloadPath;
         private string fileName = "";
+        private DateTime downloadTime;
         private string carNo = "未知車牌";
         private string start;
         private string end;
@@ -108,7 +109,8 @@ namespace BelmeNia.Wpf
                 start = proxy.DownloadStart?.ToString("yyyyMMddHHmmss") ?? "";
                 end = proxy.DownloadEnd?.ToString("yyyyMMddHHmmss") ?? "";
 
-                fileName = $"D{DateTime.Now.ToString("yyyyMMdd_HHmmss_")}{carNo}";
+                downloadTime = DateTime.Now;
+                fileName = $"D{downloadTime.ToString("yyyyMMdd_HHmmss_")}{carNo}";
                 if (File.Exists(path + fileName + ".VDR"))
                 {
                     File.Delete(path + fileName + ".VDR");
@@ -517,6 +519,8 @@ namespace BelmeNia.Wpf
             device[1] = lenth[1];
 
             byte[] sendData = device.ToArray();
+            // 下載時間(檔頭)
+            byte[] timeData = DecodeHelper.String2Byte(downloadTime.ToString("yyyyMMddHHmmss")).ToArray();
 
             string show2 = BitConverter.ToString(sendData).Replace("-", " ");
 
@@ -537,11 +541,12 @@ namespace BelmeNia.Wpf
             {
                 using (var stream = File.Create(t))
                 {
+                    stream.Write(timeData, 0, timeData.Length);
                     stream.Write(sendData, 0, sendData.Length);
                 }
             }
 
-            return sendData;
+            return timeData.Concat(sendData).ToArray();
         }
 
         public static byte[] HexToByte(string hexString)
