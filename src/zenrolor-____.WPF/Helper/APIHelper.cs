@@ -50,14 +50,14 @@ namespace BelmeNia.Wpf.Helper
             return null;
         }
 
-        public void LogOut(string token)
+        public async void LogOut(string token)
         {
             using (var client = new HttpClient())
             {
                 try
                 {
                     client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
-                    client.GetAsync(Properties.Settings.Default.ApiUrl + "/api/auth/logout");
+                    await client.GetAsync(Properties.Settings.Default.ApiUrl + "/api/auth/logout");
                 }
                 catch (HttpRequestException ex)
                 {
@@ -102,6 +102,7 @@ namespace BelmeNia.Wpf.Helper
                     ((MyProxy)Application.Current.Resources["proxy"]).ConfirmModal.Title = "軟體更新";
                     ((MyProxy)Application.Current.Resources["proxy"]).ConfirmModal.Content = $"當前最新版本為 {recentVersion}，是否更新?";
                     
+                    _isChoiceResult = false;
                     var myOwnedDialog = new ConfirmWindow();
 
                     // 事件
