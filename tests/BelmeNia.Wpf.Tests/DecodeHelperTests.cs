@@ -30,6 +30,7 @@ public class DecodeHelperTests
         Assert.Equal("王小明", Assert.Single(main.Activity.ActivityList).Driver);
         Assert.Equal(60, main.Position.PositionList.Count);
         Assert.Equal(60, main.Mile.MileList.Count);
+        using (System.IO.File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
     }
 
     [Fact]
@@ -139,6 +140,30 @@ public class DecodeHelperTests
         Assert.Equal(("2026/01/03 10:00:00", "0400", "0430"), (driving.PreDate, driving.PreThreshold, driving.Threshold));
         AdjustThreshold rest = Assert.Single(t.AdjustRest);
         Assert.Equal(("2026/01/04 11:00:00", "0030", "0045"), (rest.Date, rest.PreThreshold, rest.Threshold));
+    }
+
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    [InlineData(2)]
+    [InlineData(4)]
+    [InlineData(10)]
+    public void ARecordWithABadDateIsSkippedWholeAndTheNextBlockStillDecodes(int code)
+    {
+        byte[] bad = Bcd("20261399000000");
+        byte[] Fill(int size) => Enumerable.Repeat((byte)0x11, size).ToArray();
+        byte[] record = code switch
+        {
+            0 => Record(0, [0x01, 0x01], bad, Time(T), [0x01, 0x05], Time(T), Time(T), [0x01]),
+            1 => Record(1, [0x00, 0x78], bad, Fill(120)),
+            2 => Record(2, Fill(84), bad, Fill(142)),
+            4 => Record(4, bad, Fill(660)),
+            _ => Record(10, [0x01], bad, Fill(240)),
+        };
+
+        Main main = Decode(File(T, Block(record), [.. Block(Control(3, T)), 0x00, 0x00, 0x00]));
+
+        Assert.Equal("ACC開", Assert.Single(main.System.Control.List).Event);
     }
 
     [Fact]

@@ -19,7 +19,8 @@ namespace BelmeNia.Wpf.Helper
             // 顯示資料夾對話方塊
             var result = dialog.ShowDialog();
 
-            ((MyProxy)Application.Current.Resources["proxy"]).FilePath = dialog.FileName;
+            if (result == true)
+                ((MyProxy)Application.Current.Resources["proxy"]).FilePath = dialog.FileName;
 
             return new OpenFileModel()
             {

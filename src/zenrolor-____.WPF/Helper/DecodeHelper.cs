@@ -21,7 +21,7 @@ namespace BelmeNia.Wpf.Helper
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
             string dir = AppDomain.CurrentDomain.BaseDirectory;
-            var str = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+            using var str = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             byte[] btr = new byte[str.Length];
             _ = str.Read(btr, 0, btr.Length);
             return DecodeByte(data: btr);
@@ -170,6 +170,7 @@ namespace BelmeNia.Wpf.Helper
                         bytes_DataLen[3] = data[++start];
                         int dataLen = Byte2Int(bytes_DataLen);
                         Console.WriteLine($"數據長度：{dataLen}");
+                        int recordStart = start;
                         switch (commandCode)
                         {
                             case 0://事件資訊 及資訊錯誤資訊
@@ -252,11 +253,13 @@ namespace BelmeNia.Wpf.Helper
                                     catch (Exception ex)
                                     {
                                         Console.WriteLine("【解包錯誤】事件及故障資料：" + ex.Message);
+                                        start = recordStart + (errIdx == 0 ? 16 : 33);
                                     }
                                 }
                                 break;
 
                             case 1:// 速度資料
+                                try
                                 {
                                     byte[] bytes_NullCount = new byte[2];
                                     bytes_NullCount[0] = data[++start];
@@ -318,6 +321,11 @@ namespace BelmeNia.Wpf.Helper
                                         main.Speed.EndDate = preDateStr;
                                         main.Speed.EndDateDT = preDate;
                                     }
+                                }
+                                catch (Exception ex)
+                                {
+                                    Console.WriteLine("【解包錯誤】詳細車速資料：" + ex.Message);
+                                    start = recordStart + 129;
                                 }
                                 break;
 
@@ -705,6 +713,7 @@ namespace BelmeNia.Wpf.Helper
                                 catch (Exception ex)
                                 {
                                     Console.WriteLine("【解包錯誤】技術資料：" + ex.Message);
+                                    start = recordStart + 233;
                                 }
                                 break;
 
@@ -847,6 +856,7 @@ namespace BelmeNia.Wpf.Helper
                                 catch (Exception ex)
                                 {
                                     Console.WriteLine("【解包錯誤】定位資料：" + ex.Message);
+                                    start = recordStart + 667;
                                 }
                                 break;
 
@@ -912,6 +922,7 @@ namespace BelmeNia.Wpf.Helper
                                 catch (Exception ex)
                                 {
                                     Console.WriteLine("【解包錯誤】里程資料：" + ex.Message);
+                                    start = recordStart + 248;
                                 }
                                 break;
 

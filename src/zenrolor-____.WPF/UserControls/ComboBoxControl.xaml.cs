@@ -56,11 +56,11 @@ namespace BelmeNia.Wpf.UserControls
         protected void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
         {
 
-            if (!string.IsNullOrEmpty(SelectedValue))
+            if (propertyName == "SelectedValue" && !string.IsNullOrEmpty(SelectedValue))
             {
                 ComboBox.SelectedValue = SelectedValue;
             }
-            else if (SelectedIndex > -1)
+            else if (propertyName == "SelectedIndex" && SelectedIndex > -1)
             {
                 ComboBox.SelectedIndex = SelectedIndex;
             }

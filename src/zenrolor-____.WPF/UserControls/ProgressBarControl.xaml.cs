@@ -8,7 +8,7 @@ namespace BelmeNia.Wpf.UserControls
     /// <summary>
     /// ProgressBarControl.xaml 的互動邏輯
     /// </summary>
-    public partial class ProgressBarControl : System.Windows.Controls.UserControl
+    public partial class ProgressBarControl : System.Windows.Controls.UserControl, INotifyPropertyChanged
     {
         public ProgressBarControl()
         {
@@ -16,7 +16,7 @@ namespace BelmeNia.Wpf.UserControls
             this.DataContext = this;
         }
 
-        private event PropertyChangedEventHandler PropertyChanged;
+        public event PropertyChangedEventHandler PropertyChanged;
         private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));

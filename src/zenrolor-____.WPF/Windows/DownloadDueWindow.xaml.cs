@@ -234,8 +234,7 @@ namespace BelmeNia.Wpf
 
                 if (serial.IsOpen)
                 {
-                    進入接收狀態中 = 進入接收狀態中 + 1;
-                    int 今次接收次數 = 進入接收狀態中;
+                    int 今次接收次數 = Interlocked.Increment(ref 進入接收狀態中);
 
                     Thread.Sleep(1152);
 
@@ -256,14 +255,15 @@ namespace BelmeNia.Wpf
 
                     var x = "3F";
                     int z = -1;
-                    while (x == "3F")
+                    while (x == "3F" && z + 1 < data.Length)
                     {
                         x = BitConverter.ToString(new byte[] { data[z = z + 1] });
                     }
 
                     if (z > 0)
                     {
-                        serial.Read(data, z, bytesToRead);
+                        data = data.Skip(z).ToArray();
+                        bytesToRead = data.Length;
                     }
 
                     var value = BitConverter.ToString(data).Replace("-", "");

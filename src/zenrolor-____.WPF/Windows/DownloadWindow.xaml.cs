@@ -19,6 +19,7 @@ namespace BelmeNia.Wpf
             serialPortHelper.InsertEvent += (sender, e) => DispatcherHelper.Execute(LoadPorts);
             serialPortHelper.RemoveEvent += (sender, e) => DispatcherHelper.Execute(LoadPorts);
             serialPortHelper.CreateUSBWatcher();
+            Closed += (sender, e) => serialPortHelper.StopUSBWatcher();
             LoadPorts();
         }
 

@@ -57,6 +57,15 @@ namespace BelmeNia.Wpf.Helper
             }
         }
 
+        /// <summary>
+        /// 停止WMI監控USB端口
+        /// </summary>
+        public void StopUSBWatcher()
+        {
+            USBInsert.Stop();
+            USBRemove.Stop();
+        }
+
         public static string GetPortNo(EventArrivedEventArgs e)
         {
             Match match = Regex.Match(((ManagementBaseObject)e.NewEvent["TargetInstance"])["Name"]?.ToString() ?? "", @"(?<=\().*(?=\))");
