@@ -20,11 +20,10 @@ namespace BelmeNia.Wpf.Helper
             // 確保所有編碼都已正確註冊
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            using var str = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-            byte[] btr = new byte[str.Length];
-            _ = str.Read(btr, 0, btr.Length);
-            return DecodeByte(data: btr);
+            using var stream = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+            byte[] bytes = new byte[stream.Length];
+            _ = stream.Read(bytes, 0, bytes.Length);
+            return DecodeByte(data: bytes);
         }
 
         /// <summary>
@@ -197,9 +196,9 @@ namespace BelmeNia.Wpf.Helper
                                         bytes_DateTimeStart[4] = data[++start];
                                         bytes_DateTimeStart[5] = data[++start];
                                         bytes_DateTimeStart[6] = data[++start];
-                                        DateTime eApreDate = Byte2DateTime(bytes_DateTimeStart);
-                                        main.EventError.AddDate(eApreDate);
-                                        Console.WriteLine($"{errCategory}開始時間：{eApreDate:yyyy/MM/dd HH:mm:ss}");
+                                        DateTime startDate = Byte2DateTime(bytes_DateTimeStart);
+                                        main.EventError.AddDate(startDate);
+                                        Console.WriteLine($"{errCategory}開始時間：{startDate:yyyy/MM/dd HH:mm:ss}");
 
                                         // 結束時間
                                         byte[] bytes_DateTimeEnd = new byte[7];
@@ -210,9 +209,9 @@ namespace BelmeNia.Wpf.Helper
                                         bytes_DateTimeEnd[4] = data[++start];
                                         bytes_DateTimeEnd[5] = data[++start];
                                         bytes_DateTimeEnd[6] = data[++start];
-                                        DateTime eApostDate = Byte2DateTime(bytes_DateTimeEnd);
-                                        main.EventError.AddDate(eApostDate);
-                                        Console.WriteLine($"{errCategory}結束時間：{eApostDate:yyyy/MM/dd HH:mm:ss}");
+                                        DateTime endDate = Byte2DateTime(bytes_DateTimeEnd);
+                                        main.EventError.AddDate(endDate);
+                                        Console.WriteLine($"{errCategory}結束時間：{endDate:yyyy/MM/dd HH:mm:ss}");
 
                                         // 同類型事件發生次數
                                         int nowSame = 0;
@@ -229,11 +228,11 @@ namespace BelmeNia.Wpf.Helper
                                             switch (errIdx)
                                             {
                                                 case 0:
-                                                    eErr = new(errCategory, eApreDate, eApostDate, errCategoryCode, null, null);
+                                                    eErr = new(errCategory, startDate, endDate, errCategoryCode, null, null);
                                                     main.EventError.EventErrorList.Add(eErr);
                                                     break;
                                                 case 1:
-                                                    eErr = new(errCategory, eApreDate, eApostDate, null, errCategoryCode, nowSame);
+                                                    eErr = new(errCategory, startDate, endDate, null, errCategoryCode, nowSame);
                                                     main.EventError.EventErrorList.Add(eErr);
                                                     break;
                                             }
@@ -522,15 +521,14 @@ namespace BelmeNia.Wpf.Helper
                                     bytes_calibratorName[33] = data[++start];
                                     bytes_calibratorName[34] = data[++start];
                                     bytes_calibratorName[35] = data[++start];
-                                    string modifieName = Byte2Chinese(bytes_calibratorName);
-                                    Console.WriteLine($"調校者姓名：{modifieName}");
+                                    string calibratorName = Byte2Chinese(bytes_calibratorName);
+                                    Console.WriteLine($"調校者姓名：{calibratorName}");
                                     byte[] bytes_preMile = new byte[4];
                                     bytes_preMile[0] = data[++start];
                                     bytes_preMile[1] = data[++start];
                                     bytes_preMile[2] = data[++start];
                                     bytes_preMile[3] = data[++start];
-                                    var preMileDataByte = bytes_preMile;
-                                    double preMileData = Byte2Double(preMileDataByte);
+                                    double preMileData = Byte2Double(bytes_preMile);
                                     Console.WriteLine($"校正前里程數：{preMileData}");
                                     byte[] bytes_curMile = new byte[4];
                                     bytes_curMile[0] = data[++start];
@@ -613,16 +611,16 @@ namespace BelmeNia.Wpf.Helper
                                     curDateTime = Byte2DateTime(bytes_curDateTime_cont);
                                     string curDateTime_cont_Str = curDateTime.ToString("yyyy/MM/dd HH:mm:ss");
                                     Console.WriteLine($"調整後日期時間：{curDateTime:yyyy/MM/dd HH:mm:ss}");
-                                    byte[] bytes_curFreemaxCont = new byte[2];
-                                    bytes_curFreemaxCont[0] = data[++start];
-                                    bytes_curFreemaxCont[1] = data[++start];
-                                    string hexString_contentCur = Byte2Hex(bytes_curFreemaxCont);
-                                    Console.WriteLine($"調整前門檻值：{hexString_contentCur}");
                                     byte[] bytes_preFreemaxCont = new byte[2];
                                     bytes_preFreemaxCont[0] = data[++start];
                                     bytes_preFreemaxCont[1] = data[++start];
                                     string hexString_contentPre = Byte2Hex(bytes_preFreemaxCont);
-                                    Console.WriteLine($"調整後門檻值：{hexString_contentPre}");
+                                    Console.WriteLine($"調整前門檻值：{hexString_contentPre}");
+                                    byte[] bytes_curFreemaxCont = new byte[2];
+                                    bytes_curFreemaxCont[0] = data[++start];
+                                    bytes_curFreemaxCont[1] = data[++start];
+                                    string hexString_contentCur = Byte2Hex(bytes_curFreemaxCont);
+                                    Console.WriteLine($"調整後門檻值：{hexString_contentCur}");
                                     byte[] bytes_contRecNum = new byte[1];
                                     bytes_contRecNum[0] = data[++start];
                                     int contRecNum = Byte2Int(bytes_contRecNum);
@@ -649,23 +647,23 @@ namespace BelmeNia.Wpf.Helper
                                     curDateTime = Byte2DateTime(bytes_curDateTime_cont2);
                                     string curDateTime_cont2_Str = curDateTime.ToString("yyyy/MM/dd HH:mm:ss");
                                     Console.WriteLine($"調整後日期時間：{curDateTime:yyyy/MM/dd HH:mm:ss}");
-                                    byte[] bytes_curFreemaxCont2 = new byte[2];
-                                    bytes_curFreemaxCont2[0] = data[++start];
-                                    bytes_curFreemaxCont2[1] = data[++start];
-                                    string hexString_contentCur2 = Byte2Hex(bytes_curFreemaxCont2);
-                                    Console.WriteLine($"調整前門檻值：{hexString_contentCur2}");
                                     byte[] bytes_preFreemaxCont2 = new byte[2];
                                     bytes_preFreemaxCont2[0] = data[++start];
                                     bytes_preFreemaxCont2[1] = data[++start];
                                     string hexString_contentPre2 = Byte2Hex(bytes_preFreemaxCont2);
-                                    Console.WriteLine($"調整後門檻值：{hexString_contentPre2}");
+                                    Console.WriteLine($"調整前門檻值：{hexString_contentPre2}");
+                                    byte[] bytes_curFreemaxCont2 = new byte[2];
+                                    bytes_curFreemaxCont2[0] = data[++start];
+                                    bytes_curFreemaxCont2[1] = data[++start];
+                                    string hexString_contentCur2 = Byte2Hex(bytes_curFreemaxCont2);
+                                    Console.WriteLine($"調整後門檻值：{hexString_contentCur2}");
                                     if (main.Tech != null)
                                     {
                                         if (adjustNum > 0)
                                         {
                                             main.Tech.AdjustMile.Add(new AdjustMile()
                                             {
-                                                Name = modifieName,
+                                                Name = calibratorName,
                                                 PreMile = preMileData,
                                                 Mile = curMileData,
                                                 PreDate = preDateTime_Str,
@@ -686,8 +684,8 @@ namespace BelmeNia.Wpf.Helper
                                             {
                                                 PreDate = preDateTime_cont_Str,
                                                 Date = curDateTime_cont_Str,
-                                                PreThreshold = hexString_contentCur,
-                                                Threshold = hexString_contentPre,
+                                                PreThreshold = hexString_contentPre,
+                                                Threshold = hexString_contentCur,
                                             });
                                         }
                                         if (contRecNum > 0)
@@ -696,8 +694,8 @@ namespace BelmeNia.Wpf.Helper
                                             {
                                                 PreDate = preDateTime_cont2_Str,
                                                 Date = curDateTime_cont2_Str,
-                                                PreThreshold = hexString_contentCur2,
-                                                Threshold = hexString_contentPre2,
+                                                PreThreshold = hexString_contentPre2,
+                                                Threshold = hexString_contentCur2,
                                             });
                                         }
                                         main.Tech.FactoryName = carDataBlockManufacturer;
@@ -789,8 +787,7 @@ namespace BelmeNia.Wpf.Helper
                                     bytes_Datetime[4] = data[++start];
                                     bytes_Datetime[5] = data[++start];
                                     bytes_Datetime[6] = data[++start];
-                                    var startDateTime = bytes_Datetime;
-                                    DateTime dt = Byte2DateTime(startDateTime);
+                                    DateTime dt = Byte2DateTime(bytes_Datetime);
                                     main.Position.AddDate(dt);
                                     Console.WriteLine($"開始日期時間：{dt:yyyy/MM/dd HH:mm:ss}");
                                     for (int p = 0; p < 60; p++)
@@ -890,31 +887,31 @@ namespace BelmeNia.Wpf.Helper
                                         bytes_Mile[2] = data[++start];
                                         bytes_Mile[3] = data[++start];
                                         double mileDecimal = Byte2Mile(bytes_Mile);
-                                        DateTime 時間DT = dt.AddSeconds(m);
+                                        DateTime timeDT = dt.AddSeconds(m);
                                         bool iscontinue = false;
-                                        if (speedStartDate >= 時間DT)
+                                        if (speedStartDate >= timeDT)
                                         {
-                                            int index1 = myMile.MileList.ToList().FindIndex(x => x.DateDT.Equals(時間DT));
+                                            int index1 = myMile.MileList.ToList().FindIndex(x => x.DateDT.Equals(timeDT));
                                             if (index1 > -1)
                                             {
                                                 Miles? miles = myMile.MileList[index1];
                                                 if (miles != null)
                                                 {
                                                     miles.Mile = mileDecimal;
-                                                    miles.DateDT = 時間DT;
-                                                    miles.Date = 時間DT.ToString("yyyy/MM/dd HH:mm:ss");
+                                                    miles.DateDT = timeDT;
+                                                    miles.Date = timeDT.ToString("yyyy/MM/dd HH:mm:ss");
                                                 }
                                                 iscontinue = true;
                                             }
                                         }
                                         if (!iscontinue)
                                         {
-                                            speedStartDate = 時間DT;
+                                            speedStartDate = timeDT;
                                             myMile.MileList.Add(new Miles()
                                             {
                                                 Mile = mileDecimal,
-                                                DateDT = 時間DT,
-                                                Date = 時間DT.ToString("yyyy/MM/dd HH:mm:ss"),
+                                                DateDT = timeDT,
+                                                Date = timeDT.ToString("yyyy/MM/dd HH:mm:ss"),
                                             });
                                         }
                                     }
@@ -1014,45 +1011,39 @@ namespace BelmeNia.Wpf.Helper
                                 bytes_DrivingHour[1] = data[++start];
                                 bytes_DrivingHour[2] = data[++start];
                                 bytes_DrivingHour[3] = data[++start];
-                                var tmp = bytes_DrivingHour;
-                                ts.Driving.Hour = Byte2Int(tmp);
+                                ts.Driving.Hour = Byte2Int(bytes_DrivingHour);
                                 byte[] bytes_DrivingMinute = new byte[4];
                                 bytes_DrivingMinute[0] = data[++start];
                                 bytes_DrivingMinute[1] = data[++start];
                                 bytes_DrivingMinute[2] = data[++start];
                                 bytes_DrivingMinute[3] = data[++start];
-                                tmp = bytes_DrivingMinute;
-                                ts.Driving.Minute = Byte2Int(tmp);
+                                ts.Driving.Minute = Byte2Int(bytes_DrivingMinute);
                                 // idle
                                 byte[] bytes_IdleHour = new byte[4];
                                 bytes_IdleHour[0] = data[++start];
                                 bytes_IdleHour[1] = data[++start];
                                 bytes_IdleHour[2] = data[++start];
                                 bytes_IdleHour[3] = data[++start];
-                                tmp = bytes_IdleHour;
-                                ts.Wait.Hour = Byte2Int(tmp);
+                                ts.Wait.Hour = Byte2Int(bytes_IdleHour);
                                 byte[] bytes_IdleMinute = new byte[4];
                                 bytes_IdleMinute[0] = data[++start];
                                 bytes_IdleMinute[1] = data[++start];
                                 bytes_IdleMinute[2] = data[++start];
                                 bytes_IdleMinute[3] = data[++start];
-                                tmp = bytes_IdleMinute;
-                                ts.Wait.Minute = Byte2Int(tmp);
+                                ts.Wait.Minute = Byte2Int(bytes_IdleMinute);
                                 // Rest
                                 byte[] bytes_RestHour = new byte[4];
                                 bytes_RestHour[0] = data[++start];
                                 bytes_RestHour[1] = data[++start];
                                 bytes_RestHour[2] = data[++start];
                                 bytes_RestHour[3] = data[++start];
-                                tmp = bytes_RestHour;
-                                ts.Rest.Hour = Byte2Int(tmp);
+                                ts.Rest.Hour = Byte2Int(bytes_RestHour);
                                 byte[] bytes_RestMinute = new byte[4];
                                 bytes_RestMinute[0] = data[++start];
                                 bytes_RestMinute[1] = data[++start];
                                 bytes_RestMinute[2] = data[++start];
                                 bytes_RestMinute[3] = data[++start];
-                                tmp = bytes_RestMinute;
-                                ts.Rest.Minute = Byte2Int(tmp);
+                                ts.Rest.Minute = Byte2Int(bytes_RestMinute);
                             }
                             main.System.ActivityLog.Add(driverControls);
                         }
@@ -1084,8 +1075,8 @@ namespace BelmeNia.Wpf.Helper
             if (main == null) throw new Exception("崩潰錯誤");
             int tIndex = 1;
 
-            var nextActivity = main.Activity.ActivityList.Count > 0 ? main.Activity.ActivityList[0] : null;
-            var firstActivity = main.Activity.ActivityList.Count >= tIndex + 1 ? main.Activity.ActivityList[tIndex] : null;
+            var currentActivity = main.Activity.ActivityList.Count > 0 ? main.Activity.ActivityList[0] : null;
+            var nextActivity = main.Activity.ActivityList.Count >= tIndex + 1 ? main.Activity.ActivityList[tIndex] : null;
             var speedList = main.Speed.SpeedList;
             var mileList = main.Mile.MileList ?? [];
             string defaultActivity = "車停中";
@@ -1095,10 +1086,10 @@ namespace BelmeNia.Wpf.Helper
             if (speedList != null && speedList.Count > 0)
             {
                 DateTime preDT = speedList[0].DateDT;
-                int callIndex = 0;
-                string hasDriver = string.Empty;
+                int mileIndex = 0;
+                string currentDriver = string.Empty;
                 int lastIndex = main.Speed.SpeedList.Count - 1;
-                SpeedRange? speedrange = null;
+                SpeedRange? speedRange = null;
 
                 // 活動類型及速度
                 for (int i = 0; i < speedList.Count; i++)
@@ -1120,22 +1111,22 @@ namespace BelmeNia.Wpf.Helper
                             {
                                 Start = i
                             });
-                            if (speedrange != null)
+                            if (speedRange != null)
                             {
-                                speedrange.End = i - 1;
+                                speedRange.End = i - 1;
                             }
-                            speedrange = main.Speed.DateRangeIndex[strDate];
+                            speedRange = main.Speed.DateRangeIndex[strDate];
                         }
-                        if (i == lastIndex && speedrange != null)
+                        if (i == lastIndex && speedRange != null)
                         {
-                            speedrange.End = lastIndex;
+                            speedRange.End = lastIndex;
                         }
                     }
 
                     // range activity
                     DateTime nowSpeedDT = itemDT;
                     item.CarNo = main != null ? main.Tech?.CarNo ?? "未知車牌" : "未知車牌";
-                    if (nextActivity == null || nowSpeedDT < nextActivity.DateDT)
+                    if (currentActivity == null || nowSpeedDT < currentActivity.DateDT)
                     {
                         item.Driver = driverStr;
                         item.Activity = defaultActivity;
@@ -1143,79 +1134,79 @@ namespace BelmeNia.Wpf.Helper
                     }
                     else
                     {
-                        if (nextActivity != firstActivity)
+                        if (currentActivity != nextActivity)
                         {
                             // 速度時間已到下個活動 往後推進活動
-                            while (firstActivity != null && nowSpeedDT >= firstActivity.DateDT)
+                            while (nextActivity != null && nowSpeedDT >= nextActivity.DateDT)
                             {
-                                bool sameDate = nextActivity?.Date == firstActivity?.Date && nextActivity?.Date != null;
-                                if (!sameDate || !hadIgnoreString.Contains(nextActivity?.Name ?? "") || firstActivity?.Name == driveString)
+                                bool sameDate = currentActivity?.Date == nextActivity?.Date && currentActivity?.Date != null;
+                                if (!sameDate || !hadIgnoreString.Contains(currentActivity?.Name ?? "") || nextActivity?.Name == driveString)
                                 {
-                                    nextActivity = firstActivity;
+                                    currentActivity = nextActivity;
                                 }
-                                firstActivity = main?.Activity?.ActivityList.Count > ++tIndex ? main.Activity?.ActivityList[tIndex] : null;
+                                nextActivity = main?.Activity?.ActivityList.Count > ++tIndex ? main.Activity?.ActivityList[tIndex] : null;
 
-                                if (string.IsNullOrEmpty(hasDriver) || hadIgnoreString.Contains(nextActivity?.Name ?? ""))
+                                if (string.IsNullOrEmpty(currentDriver) || hadIgnoreString.Contains(currentActivity?.Name ?? ""))
                                 {
-                                    hasDriver = nextActivity?.Driver ?? "";
+                                    currentDriver = currentActivity?.Driver ?? "";
                                 }
 
                                 #region 判斷駕駛不同
-                                while (firstActivity != null && hasDriver != firstActivity.Driver && !hadIgnoreString.Contains(firstActivity.Name ?? ""))
+                                while (nextActivity != null && currentDriver != nextActivity.Driver && !hadIgnoreString.Contains(nextActivity.Name ?? ""))
                                 {
-                                    firstActivity = main?.Activity?.ActivityList.Count > ++tIndex ? main.Activity?.ActivityList[tIndex] : null;
+                                    nextActivity = main?.Activity?.ActivityList.Count > ++tIndex ? main.Activity?.ActivityList[tIndex] : null;
                                 }
                                 #endregion
                             }
                         }
 
                         // 開始判斷日期內哪個時間點的活動
-                        if (nextActivity != null && nextActivity.DateDT <= itemDT)
+                        if (currentActivity != null && currentActivity.DateDT <= itemDT)
                         {
-                            if (firstActivity?.DateDT == null || itemDT < firstActivity?.DateDT)
+                            if (nextActivity?.DateDT == null || itemDT < nextActivity?.DateDT)
                             {
-                                item.Driver = nextActivity.Driver;
-                                item.Activity = nextActivity.Name;
-                                item.ActivityTime = TimeSpan2Str(nowSpeedDT - nextActivity.DateDT);
+                                item.Driver = currentActivity.Driver;
+                                item.Activity = currentActivity.Name;
+                                item.ActivityTime = TimeSpan2Str(nowSpeedDT - currentActivity.DateDT);
                             }
-                            else if (itemDT > firstActivity?.DateDT)
+                            else if (itemDT > nextActivity?.DateDT)
                             {
-                                item.Driver = firstActivity?.Driver!;
-                                item.Activity = firstActivity?.Name!;
-                                item.ActivityTime = TimeSpan2Str(nowSpeedDT - firstActivity?.DateDT ?? new());
+                                item.Driver = nextActivity?.Driver!;
+                                item.Activity = nextActivity?.Name!;
+                                item.ActivityTime = TimeSpan2Str(nowSpeedDT - nextActivity?.DateDT ?? new());
                             }
                         }
                     }
                 }
 
                 // 里程=>計算總速度及填充速度
-                double mileTepm = 0.0;
+                double mileTemp = 0.0;
                 for (int i = 0; i < speedList.Count; i++)
                 {
                     Speeds item = speedList[i];
                     if (mileList.Count > 0)
                     {
-                        if (callIndex >= mileList.Count)
+                        if (mileIndex >= mileList.Count)
                         {
                             item.Mile = mileList[^1].Mile;
                         }
                         else
                         {
-                            Miles itemMile = mileList[callIndex];
+                            Miles itemMile = mileList[mileIndex];
                             // 填充速度
                             while (item.DateDT > itemMile.DateDT)
                             {
-                                ++callIndex;
-                                if (callIndex >= mileList.Count) break;
-                                itemMile = mileList[callIndex];
+                                ++mileIndex;
+                                if (mileIndex >= mileList.Count) break;
+                                itemMile = mileList[mileIndex];
                             }
                             if (itemMile.Mile > 0)
                             {
-                                mileTepm = itemMile.Mile;
+                                mileTemp = itemMile.Mile;
                             }
                             else if (itemMile.Mile == 0.0)
                             {
-                                itemMile.Mile = mileTepm;
+                                itemMile.Mile = mileTemp;
                             }
                             item.Mile = itemMile.Mile;
                         }
