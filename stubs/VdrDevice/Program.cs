@@ -10,7 +10,7 @@ if (args.Length != 2)
     return 1;
 }
 
-// record sizes by command code, as in DownloadDueWindow.SaveByteArrayToFileWithBinaryWriter
+// record sizes by command code, as in DownloadDueWindow.SaveByteArrayToFile
 var sizes = new Dictionary<byte, int> { [0x00] = 56, [0x01] = 152, [0x02] = 256, [0x03] = 51, [0x04] = 690, [0x10] = 271 };
 var records = sizes.Keys.ToDictionary(code => code, _ => new List<byte[]>());
 

@@ -31,16 +31,16 @@ namespace BelmeNia.Wpf
         private int total;
         private int percent_base;
         private int current = -1;
-        private string path = new Model.MyProxy().DownloadPath;
+        private string path = new MyProxy().DownloadPath;
         private string fileName = "";
         private DateTime downloadTime;
         private string carNo = "未知車牌";
         private string start;
         private string end;
         private string commandStr = "";
-        private Model.MyProxy proxy = (Model.MyProxy)Application.Current.Resources["proxy"];
-        System.Timers.Timer t = new System.Timers.Timer(5000);
-        int 進入接收狀態中 = 0;
+        private MyProxy proxy = (MyProxy)Application.Current.Resources["proxy"];
+        System.Timers.Timer timer = new System.Timers.Timer(5000);
+        int receivingCount = 0;
 
         /* 記錄用 */
         private string record_path = $"{AppDomain.CurrentDomain.BaseDirectory}Asset\\Log\\DB9_{DateTime.Now.ToString("yyyyMMddHHmmss")}.txt";
@@ -50,10 +50,10 @@ namespace BelmeNia.Wpf
         public DownloadDueWindow()
         {
             total = commands.Count;
-            percent_base = (int)Math.Floor((decimal)(100 / total));
+            percent_base = 100 / total;
 
-            t.Elapsed += Theout;
-            t.AutoReset = true;
+            timer.Elapsed += TimeOut;
+            timer.AutoReset = true;
 
             InitializeComponent();
 
@@ -67,7 +67,7 @@ namespace BelmeNia.Wpf
         {
             this.Close();
             serial.Close();
-            t.Stop();
+            timer.Stop();
             if (current == -1)
             {
                 System.Diagnostics.Process.Start("explorer.exe", path);
@@ -187,62 +187,62 @@ namespace BelmeNia.Wpf
             {
                 record = File.ReadAllText(record_path);
             }
-            File.WriteAllText(  $"{record_path}", $"{record}{DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss\t")}{text}{Environment.NewLine}");
+            File.WriteAllText(record_path, $"{record}{DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss\t")}{text}{Environment.NewLine}");
 
             serial.Write(b.ToArray(), 0, b.Count);
-            t.Start();
+            timer.Start();
 
-            Dispatcher.Invoke(new Action(() =>
+            Dispatcher.Invoke(() =>
             {
                 ProgressBarChange(current);
-            }));
+            });
         }
 
         // 傳送時時間檢查
-        public void Theout(Object source, ElapsedEventArgs e)
+        public void TimeOut(Object source, ElapsedEventArgs e)
         {
-            t.Stop();
+            timer.Stop();
             Send(false);
         }
 
         // 取得檢查碼
         private byte GetNumberParity(List<byte> b)
         {
-            int i = 0;
+            int ones = 0;
 
-            foreach (byte ss in b)
+            foreach (byte item in b)
             {
-                string kk = Convert.ToString(ss, 2).PadLeft(8, '0');
+                string bits = Convert.ToString(item, 2).PadLeft(8, '0');
 
-                for (int k = 0; k < kk.Length; k++)
+                for (int k = 0; k < bits.Length; k++)
                 {
-                    if (kk[k] == '1')
+                    if (bits[k] == '1')
                     {
-                        i++;
+                        ones++;
                     }
                 }
             }
 
-            return DecodeHelper.String2Byte(i % 2 == 0 ? "01" : "00")[0];
+            return DecodeHelper.String2Byte(ones % 2 == 0 ? "01" : "00")[0];
         }
 
         private void OnDataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             try
             {
-                t.Stop();
+                timer.Stop();
 
                 if (serial.IsOpen)
                 {
-                    int 今次接收次數 = Interlocked.Increment(ref 進入接收狀態中);
+                    int thisReceiving = Interlocked.Increment(ref receivingCount);
 
                     Thread.Sleep(1152);
 
-                    if (進入接收狀態中 > 1 && 今次接收次數 != 進入接收狀態中)
+                    if (receivingCount > 1 && thisReceiving != receivingCount)
                     {
                         return;
                     }
-                    進入接收狀態中 = 0;
+                    receivingCount = 0;
 
                     int bytesToRead = serial.BytesToRead;
                     byte[] data = new byte[bytesToRead];
@@ -267,7 +267,6 @@ namespace BelmeNia.Wpf
                     }
 
                     var value = BitConverter.ToString(data).Replace("-", "");
-                    var show = BitConverter.ToString(data).Replace("-", " ");
 
                     MatchCollection matchCollection = Regex.Matches(value, "557A0[0-4]|557A10|557AFA");
 
@@ -280,7 +279,7 @@ namespace BelmeNia.Wpf
 
                     if (matched != null && matched.Success)
                     {
-                        bool 異常重發 = false;
+                        bool resend = false;
 
                         if (matched.Value != "557AFA")
                         {
@@ -297,14 +296,14 @@ namespace BelmeNia.Wpf
                                     packetArray = data.Skip(eventStart).Take(packetEnd - eventStart).ToArray();
                                 }
 
-                                byte[] b = SaveByteArrayToFileWithBinaryWriter(packetArray);
+                                byte[] b = SaveByteArrayToFile(packetArray);
                                 if (b == null)
                                 {
                                     continue;
                                 }
 
-                                Model.Main packet = DecodeHelper.DecodeByte(b);
-                                String str_net = string.Empty;
+                                Main packet = DecodeHelper.DecodeByte(b);
+                                string newEnd = string.Empty;
                                 switch (current)
                                 {
                                     case 0:
@@ -322,16 +321,14 @@ namespace BelmeNia.Wpf
 
                                         if (datetime < DateTime.MaxValue)
                                         {
-                                            DateTime tmp = datetime.AddSeconds(-1);
-                                            str_net = tmp.ToString("yyyyMMddHHmmss");
+                                            newEnd = datetime.AddSeconds(-1).ToString("yyyyMMddHHmmss");
                                         }
 
                                         break;
                                     case 1:
                                         if (packet.Speed.Count > 0)
                                         {
-                                            DateTime tmp = packet.Speed.SpeedList.First().DateDT;
-                                            str_net = tmp.ToString("yyyyMMddHHmmss");
+                                            newEnd = packet.Speed.SpeedList.First().DateDT.ToString("yyyyMMddHHmmss");
                                         }
 
                                         break;
@@ -375,8 +372,7 @@ namespace BelmeNia.Wpf
 
                                         if (min < DateTime.MaxValue)
                                         {
-                                            DateTime tmp = min.AddSeconds(-1);
-                                            str_net = tmp.ToString("yyyyMMddHHmmss");
+                                            newEnd = min.AddSeconds(-1).ToString("yyyyMMddHHmmss");
                                         }
 
                                         if (!fileName.EndsWith(packet.Tech.CarNo))
@@ -398,8 +394,7 @@ namespace BelmeNia.Wpf
                                         {
                                             foreach (Activitys a in packet.Activity.ActivityList)
                                             {
-                                                DateTime tmp = a.DateDT;
-                                                if (tmp.Year > 1 && a.DateDT < min2)
+                                                if (a.DateDT.Year > 1 && a.DateDT < min2)
                                                 {
                                                     min2 = a.DateDT;
                                                 }
@@ -420,46 +415,43 @@ namespace BelmeNia.Wpf
                                                 break;
                                             }
                                             changeStart = (changeStart ?? st).AddHours(-1);
-                                            異常重發 = true;
+                                            resend = true;
                                         }
 
                                         if (!hasData && min2 < DateTime.MaxValue)
                                         {
-                                            DateTime tmp = min2.AddSeconds(-1);
-                                            str_net = tmp.ToString("yyyyMMddHHmmss");
+                                            newEnd = min2.AddSeconds(-1).ToString("yyyyMMddHHmmss");
                                         }
 
                                         break;
                                     case 4:
                                         if (packet.Position.PositionList.Count > 0)
                                         {
-                                            DateTime tmp = packet.Position.PositionList.First().TimeDT;
-                                            tmp = tmp.AddSeconds(-1);
-                                            str_net = tmp.ToString("yyyyMMddHHmmss");
+                                            newEnd = packet.Position.PositionList.First().TimeDT.AddSeconds(-1).ToString("yyyyMMddHHmmss");
                                         }
 
                                         break;
                                     case 5:
                                         if (packet.Mile.MileList.Count > 0)
                                         {
-                                            str_net = packet.Mile.MileList.First().DateDT.ToString("yyyyMMddHHmmss");
+                                            newEnd = packet.Mile.MileList.First().DateDT.ToString("yyyyMMddHHmmss");
                                         }
 
                                         break;
                                 }
 
-                                if (!(str_net != "" && end == str_net))
+                                if (!(newEnd != "" && end == newEnd))
                                 {
-                                    if (!string.IsNullOrEmpty(str_net) && end != str_net)
+                                    if (!string.IsNullOrEmpty(newEnd) && end != newEnd)
                                     {
-                                        end = str_net;
-                                        異常重發 = true;
+                                        end = newEnd;
+                                        resend = true;
                                     }
                                 }
                             }
                         }
 
-                        if (異常重發)
+                        if (resend)
                         {
                             Send(false, changeStart);
                         }
@@ -480,10 +472,8 @@ namespace BelmeNia.Wpf
             }
         }
 
-        public byte[] SaveByteArrayToFileWithBinaryWriter(byte[] buffer)
+        public byte[] SaveByteArrayToFile(byte[] buffer)
         {
-            string show1 = BitConverter.ToString(buffer).Replace("-", " ");
-
             var device = buffer.ToList();
 
             device.RemoveAt(5);
@@ -491,55 +481,53 @@ namespace BelmeNia.Wpf
             device.RemoveAt(1);
             device.RemoveAt(0);
 
-            byte[] lenth = new byte[] { device[0], device[1] };
-            int length = Convert.ToInt32(BitConverter.ToString(lenth).Replace("-", ""), 16);
-            int k = int.Parse(BitConverter.ToString(new byte[] { device[2] }).Replace("-", ""));
+            byte[] lengthBytes = new byte[] { device[0], device[1] };
+            int length = Convert.ToInt32(BitConverter.ToString(lengthBytes).Replace("-", ""), 16);
+            int commandCode = int.Parse(BitConverter.ToString(new byte[] { device[2] }).Replace("-", ""));
 
             if (device.Count == 3 && length > 0)
             {
                 return null;
             }
 
-            int two = 0;
+            int blockNum = 0;
             if (length > 0)
             {
-                switch (k)
+                switch (commandCode)
                 {
-                    case 0: two = length / 56; break;
-                    case 1: two = length / 152; break;
-                    case 2: two = length / 256; break;
-                    case 3: two = length / 51; break;
-                    case 4: two = length / 690; break;
-                    case 10: two = length / 271; break;
+                    case 0: blockNum = length / 56; break;
+                    case 1: blockNum = length / 152; break;
+                    case 2: blockNum = length / 256; break;
+                    case 3: blockNum = length / 51; break;
+                    case 4: blockNum = length / 690; break;
+                    case 10: blockNum = length / 271; break;
                 }
             }
 
-            lenth = HexToByte(two.ToString("X").PadLeft(4, '0'));
-            device[0] = lenth[0];
-            device[1] = lenth[1];
+            lengthBytes = HexToByte(blockNum.ToString("X").PadLeft(4, '0'));
+            device[0] = lengthBytes[0];
+            device[1] = lengthBytes[1];
 
             byte[] sendData = device.ToArray();
             // 下載時間(檔頭)
             byte[] timeData = DecodeHelper.String2Byte(downloadTime.ToString("yyyyMMddHHmmss")).ToArray();
-
-            string show2 = BitConverter.ToString(sendData).Replace("-", " ");
 
             if (!Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);
             }
 
-            string t = path + fileName + ".VDR";
-            if (File.Exists(t))
+            string filePath = path + fileName + ".VDR";
+            if (File.Exists(filePath))
             {
-                using (var stream = new FileStream(t, FileMode.Append))
+                using (var stream = new FileStream(filePath, FileMode.Append))
                 {
                     stream.Write(sendData, 0, sendData.Length);
                 }
             }
             else
             {
-                using (var stream = File.Create(t))
+                using (var stream = File.Create(filePath))
                 {
                     stream.Write(timeData, 0, timeData.Length);
                     stream.Write(sendData, 0, sendData.Length);
