@@ -8,8 +8,8 @@ namespace BelmeNia.Wpf
     {
         private async void Application_Startup(object sender, StartupEventArgs e)
         {
-            APIHelper aPIHelper = new APIHelper();
-            string token = await aPIHelper.LoginAndGetTokenAsync();
+            APIHelper apiHelper = new APIHelper();
+            string token = await apiHelper.LoginAndGetTokenAsync();
 
             if (token == null)
             {
@@ -17,13 +17,13 @@ namespace BelmeNia.Wpf
                 return;
             }
 
-            bool isNeedVersion = await aPIHelper.QueryVersionAsync(token, false);
+            bool isNeedVersion = await apiHelper.QueryVersionAsync(token, false);
             if (isNeedVersion)
             {
-                Wpf.DownloadSetUpWindow myWindow = new Wpf.DownloadSetUpWindow();
+                DownloadSetUpWindow myWindow = new DownloadSetUpWindow();
                 myWindow.ShowDialog();
             }
-            aPIHelper.LogOut(token);
+            apiHelper.LogOut(token);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace BelmeNia.Wpf.Helper
 {
     internal class APIHelper
     {
-        private static string vrtsion = MyProxy.Version;
+        private static string version = MyProxy.Version;
         private static bool _isChoiceResult = false;
 
         public async Task<string?> LoginAndGetTokenAsync()
@@ -36,7 +36,7 @@ namespace BelmeNia.Wpf.Helper
                     var responseBody = await loginResponse.Content.ReadAsStringAsync();
                     var jsonObject = JObject.Parse(responseBody);
 
-                    return ((JContainer)jsonObject["Result"])["AccessToken"].ToString();
+                    return jsonObject["Result"]["AccessToken"].ToString();
                 }
                 catch (HttpRequestException ex)
                 {
@@ -83,16 +83,16 @@ namespace BelmeNia.Wpf.Helper
             {
                 //查詢版本
                 client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
-                var versionData = new { ProjectName = "SylaTo-Read", VersionNo = vrtsion };
+                var versionData = new { ProjectName = "SylaTo-Read", VersionNo = version };
                 var versionResponse = await client.PostAsJsonAsync(Properties.Settings.Default.ApiUrl + "/api/setting/version", versionData);
                 versionResponse.EnsureSuccessStatusCode();
-                var responseBody1 = await versionResponse.Content.ReadAsStringAsync();
-                var jsonObject1 = JObject.Parse(responseBody1);
-                bool isUpdate = Convert.ToBoolean(((JContainer)jsonObject1["Result"])["Update"]);
-                bool IsForceUpdate = Convert.ToBoolean(((JContainer)jsonObject1["Result"])["ForceUpdate"]);
-                string recentVersion = ((JContainer)jsonObject1["Result"])["Version"].ToString();
+                var responseBody = await versionResponse.Content.ReadAsStringAsync();
+                var jsonObject = JObject.Parse(responseBody);
+                bool isUpdate = Convert.ToBoolean(jsonObject["Result"]["Update"]);
+                bool isForceUpdate = Convert.ToBoolean(jsonObject["Result"]["ForceUpdate"]);
+                string recentVersion = jsonObject["Result"]["Version"].ToString();
 
-                if (IsForceUpdate)
+                if (isForceUpdate)
                 {
                     return true;
                 }
@@ -138,7 +138,7 @@ namespace BelmeNia.Wpf.Helper
                         myOwnedDialog.ShowDialog();
                     }
                 }
-        }
+            }
             catch (HttpRequestException ex)
             {
                 MessageBox.Show($"網路請求錯誤，無法判斷更新: {ex.Message}");
