@@ -19,10 +19,7 @@ namespace BelmeNia.Wpf
 
         private void Yes_Click(object sender, EventArgs e)
         {
-            if (this.ClickedEvent != null)
-            {
-                this.ClickedEvent?.Invoke(this, e);
-            }
+            this.ClickedEvent?.Invoke(this, e);
         }
 
         private void No_Click(object sender, RoutedEventArgs e)

@@ -45,7 +45,7 @@ namespace BelmeNia.Wpf.Model
             this.EndDate = EndDateDT.ToString("yyyy/MM/dd HH:mm:ss");
 
 
-            if (ErrorTypeNo != null && ErrorTypeNo.HasValue)
+            if (ErrorTypeNo.HasValue)
             {
                 this.Type = ErrorTypeNo switch
                 {
@@ -57,7 +57,7 @@ namespace BelmeNia.Wpf.Model
                     _ => "◎查無編號"
                 };
             }
-            else if (EventTypeNo != null && EventTypeNo.HasValue)
+            else if (EventTypeNo.HasValue)
             {
                 this.Type = EventTypeNo switch
                 {

@@ -63,7 +63,7 @@ namespace BelmeNia.Wpf.Model
         {
             get
             {
-                string str = EventNo switch
+                return EventNo switch
                 {
                     1 => "永電接上紀錄",  
                     2 => "永電移除紀錄",    
@@ -79,8 +79,6 @@ namespace BelmeNia.Wpf.Model
                     12 => "軟體升級完成紀錄",  
                     _ => "查無控制項目名稱",   
                 };
-
-                return str;
             }
 
             set { }

@@ -48,8 +48,7 @@ namespace BelmeNia.Wpf.UserControls
         {
             SelectedValue = ComboBox.SelectedValue?.ToString() ?? string.Empty;
             SelectedIndex = ComboBox.SelectedIndex;
-            if (ChangedEvent != null)
-                ChangedEvent?.Invoke(this, e);
+            ChangedEvent?.Invoke(this, e);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -35,11 +35,11 @@ namespace BelmeNia.Wpf.UserControls
             FrameworkElement element4 = (FrameworkElement)element3.Parent;
             FrameworkElement element5 = (FrameworkElement)element4.Parent;
             FrameworkElement element6 = (FrameworkElement)element5.TemplatedParent;
-            Calendar element7 = (Calendar)element6.TemplatedParent;
+            Calendar calendar = (Calendar)element6.TemplatedParent;
 
 
-            element7.SelectedDate = DateTime.Now;
-            ((Popup)element7.Parent).IsOpen = false;
+            calendar.SelectedDate = DateTime.Now;
+            ((Popup)calendar.Parent).IsOpen = false;
         }
     }
 }

@@ -37,8 +37,7 @@ namespace BelmeNia.Wpf.UserControls
 
         private void OnClick(object sender, RoutedEventArgs e)
         {
-            if (ClickedEvent != null)
-                ClickedEvent?.Invoke(this, e);
+            ClickedEvent?.Invoke(this, e);
         }
     }
 

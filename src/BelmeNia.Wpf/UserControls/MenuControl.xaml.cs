@@ -20,7 +20,7 @@ namespace BelmeNia.Wpf.UserControls
         private void Close_Click(object sender, RoutedEventArgs e)
         {
             LayoutWindow window = new LayoutWindow();
-            window.OnClose(sender, e); ;
+            window.OnClose(sender, e);
         }
 
         private void Open_About(object sender, RoutedEventArgs e)

@@ -32,11 +32,10 @@ namespace BelmeNia.Wpf.Helper
                     USBInsert.EventArrived += new EventArrivedEventHandler(USBInsert_EventArrived);
                     USBInsert.Start();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    if (USBInsert != null)
-                        USBInsert.Stop();
-                    throw ex;
+                    USBInsert?.Stop();
+                    throw;
                 }
 
                 try
@@ -81,33 +80,23 @@ namespace BelmeNia.Wpf.Helper
 
         private void USBInsert_EventArrived(object sender, EventArrivedEventArgs e)
         {
-            string[] Ports = SerialPort.GetPortNames();
-            if (Ports.Length == this.Ports?.Length)
+            string[] ports = SerialPort.GetPortNames();
+            if (ports.Length == Ports?.Length)
                 return;
 
-            this.Ports = Ports;
-            if (InsertEvent != null)
-            {
-                InsertEvent?.Invoke(this, e);
-                return;
-            }
-            return;
+            Ports = ports;
+            InsertEvent?.Invoke(this, e);
         }
 
         private void USBRemove_EventArrived(object sender, EventArrivedEventArgs e)
         {
 
-            string[] Ports = SerialPort.GetPortNames();
-            if (Ports.Length == this.Ports?.Length)
+            string[] ports = SerialPort.GetPortNames();
+            if (ports.Length == Ports?.Length)
                 return;
 
-            this.Ports = Ports;
-            if (RemoveEvent != null)
-            {
-                RemoveEvent?.Invoke(this, e);
-                return;
-            }
-            return;
+            Ports = ports;
+            RemoveEvent?.Invoke(this, e);
         }
     }
 }
